@@ -36,7 +36,7 @@ namespace Inventor
             HighlightSets = new List<HighlightSet>();
 
             List<XElement> sheets = drawing.Elements("Sheet").ToList();
-            Sheets = new Sheets(sheets.Select(sheet => new Sheet(this, sheet)));
+            Sheets = new InventorCollection<Sheet>(sheets.Select(sheet => new Sheet(this, sheet)));
             if (Sheets.Count > 0)
             {
                 ActiveSheet = Sheets[Math.Max(sheets.FindIndex(sheet => (bool?)sheet.Attribute("Active") == true), 0) + 1];
@@ -45,7 +45,7 @@ namespace Inventor
 
         public Sheet ActiveSheet { get; internal set; }
 
-        public Sheets Sheets { get; private set; }
+        public InventorCollection<Sheet> Sheets { get; private set; }
 
         public PropertySets PropertySets { get; private set; }
 

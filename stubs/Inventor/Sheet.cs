@@ -6,13 +6,6 @@ using System.Xml.Linq;
 
 namespace Inventor
 {
-    public class Sheets : InventorCollection<Sheet>
-    {
-        internal Sheets(IEnumerable<Sheet> sheets) : base(sheets)
-        {
-        }
-    }
-
     /// <summary>
     /// A sheet with its notes, dimensions, parts lists and custom tables.
     /// </summary>
@@ -25,10 +18,10 @@ namespace Inventor
             m_document = document;
             Name = (string)sheet.Attribute("Name");
             Size = (string)sheet.Attribute("Size");
-            DrawingNotes = new DrawingNotes(sheet.Elements("Note").Select(note => new DrawingNote(note.Value)));
+            DrawingNotes = new InventorCollection<DrawingNote>(sheet.Elements("Note").Select(note => new DrawingNote(note.Value)));
             DrawingDimensions = new DrawingDimensions(sheet.Elements("Dimension").Select(dimension => new DrawingDimension((double)dimension)));
-            PartsLists = new PartsLists(sheet.Elements("PartsList").Select(partsList => new PartsList(partsList)));
-            CustomTables = new CustomTables(sheet.Elements("CustomTable").Select(table => new CustomTable()));
+            PartsLists = new InventorCollection<PartsList>(sheet.Elements("PartsList").Select(partsList => new PartsList(partsList)));
+            CustomTables = new InventorCollection<CustomTable>(sheet.Elements("CustomTable").Select(table => new CustomTable()));
         }
 
         public string Name { get; private set; }
@@ -38,24 +31,17 @@ namespace Inventor
         /// </summary>
         public string Size { get; private set; }
 
-        public DrawingNotes DrawingNotes { get; private set; }
+        public InventorCollection<DrawingNote> DrawingNotes { get; private set; }
 
         public DrawingDimensions DrawingDimensions { get; private set; }
 
-        public PartsLists PartsLists { get; private set; }
+        public InventorCollection<PartsList> PartsLists { get; private set; }
 
-        public CustomTables CustomTables { get; private set; }
+        public InventorCollection<CustomTable> CustomTables { get; private set; }
 
         public void Activate()
         {
             m_document.ActiveSheet = this;
-        }
-    }
-
-    public class DrawingNotes : InventorCollection<DrawingNote>
-    {
-        internal DrawingNotes(IEnumerable<DrawingNote> notes) : base(notes)
-        {
         }
     }
 
@@ -89,31 +75,17 @@ namespace Inventor
         public double ModelValue { get; private set; }
     }
 
-    public class PartsLists : InventorCollection<PartsList>
-    {
-        internal PartsLists(IEnumerable<PartsList> partsLists) : base(partsLists)
-        {
-        }
-    }
-
     public class PartsList
     {
         internal PartsList(XElement partsList)
         {
-            PartsListColumns = new PartsListColumns(partsList.Elements("Column").Select(column => new PartsListColumn(column.Value)));
-            PartsListRows = new PartsListRows(partsList.Elements("Row").Select(row => new PartsListRow(row)));
+            PartsListColumns = new InventorCollection<PartsListColumn>(partsList.Elements("Column").Select(column => new PartsListColumn(column.Value)));
+            PartsListRows = new InventorCollection<PartsListRow>(partsList.Elements("Row").Select(row => new PartsListRow(row)));
         }
 
-        public PartsListRows PartsListRows { get; private set; }
+        public InventorCollection<PartsListRow> PartsListRows { get; private set; }
 
-        public PartsListColumns PartsListColumns { get; private set; }
-    }
-
-    public class PartsListRows : InventorCollection<PartsListRow>
-    {
-        internal PartsListRows(IEnumerable<PartsListRow> rows) : base(rows)
-        {
-        }
+        public InventorCollection<PartsListColumn> PartsListColumns { get; private set; }
     }
 
     /// <summary>
@@ -136,13 +108,6 @@ namespace Inventor
         public string Value { get; private set; }
     }
 
-    public class PartsListColumns : InventorCollection<PartsListColumn>
-    {
-        internal PartsListColumns(IEnumerable<PartsListColumn> columns) : base(columns)
-        {
-        }
-    }
-
     public class PartsListColumn
     {
         internal PartsListColumn(string title)
@@ -151,13 +116,6 @@ namespace Inventor
         }
 
         public string Title { get; private set; }
-    }
-
-    public class CustomTables : InventorCollection<CustomTable>
-    {
-        internal CustomTables(IEnumerable<CustomTable> tables) : base(tables)
-        {
-        }
     }
 
     public class CustomTable

@@ -52,7 +52,7 @@ namespace DrawingCompare.Tests
             Assert.True(Find(results, "General", "Sheet Count").Match);
             Assert.Equal("1", Find(results, "Parts List & Tables", "Total Parts List Count").Value1);
             Assert.All(results.Where(r => r.TabName == "Sheet1Rev1 vs Sheet1Rev0"), r => Assert.True(r.Match));
-            Assert.Equal(6, results.Select(r => r.TabName).Distinct().Count());
+            Assert.Equal(new[] { "General", "Parts List & Tables", pair, "Sheet1Rev1 vs Sheet1Rev0" }, results.Select(r => r.TabName).Distinct());
 
             // Only the active sheet's changed objects are in the live highlight set.
             Sheet active = rev1.Sheets[2];
@@ -64,6 +64,7 @@ namespace DrawingCompare.Tests
             Assert.Contains(partsList.PartsListRows[2], highlighted);
             Assert.Contains(partsList.PartsListRows[3], highlighted);
             Assert.DoesNotContain(partsList.PartsListRows[1], highlighted);
+            Assert.DoesNotContain(active.DrawingDimensions[1], highlighted);
             Assert.DoesNotContain(rev1.Sheets[1].DrawingNotes[1], highlighted);
 
             // The old drawing, opened by the comparison, is closed again; the active one stays open.

@@ -521,8 +521,9 @@ namespace DrawingCompare
                     // Rebuild the highlight set for this sheet
                     RebuildHighlightSetForSheet(doc1, sheetIndex1);
 
-                    // Compare this doc1 sheet against every doc2 sheet
-                    for (int sheetIndex2 = 1; sheetIndex2 <= doc2.Sheets.Count; sheetIndex2++)
+                    // Compare this doc1 sheet against the doc2 sheet at the same index, if doc2 has one
+                    int sheetIndex2 = sheetIndex1;
+                    if (sheetIndex2 <= doc2.Sheets.Count)
                     {
                         Sheet sheet1 = doc1.Sheets[sheetIndex1];
                         Sheet sheet2 = doc2.Sheets[sheetIndex2];

@@ -183,13 +183,11 @@ namespace DrawingCompare
                 m_highlightSet = m_activeDoc.CreateHighlightSet();
                 m_highlightSet.Color = m_app.TransientObjects.CreateColor(255, 0, 0, 1.0);
 
-                int count = 0;
                 foreach (object obj in objects)
                 {
                     try
                     {
                         m_highlightSet.AddItem(obj);
-                        count++;
                     }
                     catch (COMException) { }
                     catch (Exception) { }

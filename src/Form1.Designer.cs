@@ -312,10 +312,8 @@ namespace DrawingCompare
                         }
 
                         // Save workbook
-                        dynamic wbSave = workbook;
-                        wbSave.SaveAs(saveDialog.FileName);
-                        dynamic wbClose = workbook;
-                        wbClose.Close(false);
+                        wb.SaveAs(saveDialog.FileName);
+                        wb.Close(false);
 
                         MessageBox.Show(
                             $"Exported successfully to:\n{saveDialog.FileName}",

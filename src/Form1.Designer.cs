@@ -284,7 +284,7 @@ namespace DrawingCompare
                                     // Highlight changed rows
                                     if (item.SubItems[4].Text.Contains("Changed"))
                                     {
-                                        for (int col = 1; col <= 5; col++)
+                                        for (int col = 1; col <= headers.Length; col++)
                                         {
                                             dynamic cell = worksheet.Cells[row, col];
                                             cell.Interior.Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.FromArgb(255, 200, 124));
@@ -294,7 +294,7 @@ namespace DrawingCompare
                                     else
                                     {
                                         // Green for unchanged
-                                        for (int col = 1; col <= 5; col++)
+                                        for (int col = 1; col <= headers.Length; col++)
                                         {
                                             dynamic cell = worksheet.Cells[row, col];
                                             cell.Interior.Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.FromArgb(198, 239, 206));
